@@ -72,6 +72,13 @@ public class ProgramTests
     }
 
     [Fact]
+    public void RemplaceWritesTheFileBackInTheEncodingOfItsByteOrderMark()
+    {
+        Run("Remplace", "\uFEFFé\n", out var file, "#FIN#", ";", "file.txt");
+        Assert.Equal("\uFEFFé;\n", Encoding.UTF8.GetString(File.ReadAllBytes(file)));
+    }
+
+    [Fact]
     public void RemplacePrintsAnInvalidPatternAndLeavesTheFile()
     {
         Assert.Equal(InvalidPattern + Environment.NewLine, Run("Remplace", "abc\n", out var file, "(", "x", "file.txt"));

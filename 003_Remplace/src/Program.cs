@@ -33,8 +33,10 @@ namespace Remplace
                     // 00 00 FE FF UTF-32, big endian 
                     || bom[0] == 0 && bom[1] == 0 && bom[2] == 254 && bom[3] == 255)
                 {
-                    // ... Started with BOM.
-                    _encoding = Encoding.Default;
+                    // ... Started with BOM: the file is read and written back in that encoding;
+                    // FF FE 00 00 is UTF-32, little endian.
+                    _encoding = bom[0] == 239 ? Encoding.UTF8 : bom[0] == 0 ? new UTF32Encoding(true, true)
+                        : bom[2] == 0 && bom[3] == 0 ? Encoding.UTF32 : Encoding.Unicode;
                 }
                 else
                 {
@@ -74,7 +76,7 @@ namespace Remplace
 
         private static void write(string content)
         {
-            using (var s = new StreamWriter(_filename, false, Encoding.Default))
+            using (var s = new StreamWriter(_filename, false, _encoding))
             {
                 s.Write(content);
             }
