@@ -4,9 +4,8 @@ using System.Text;
 namespace Talraria.TextSplit {
     class Program {
         static void Main(string[] args) {
-            int argsCount = args.Length;
             string inputFile = args[0];
-            string outputFile = args[argsCount - 1];
+            string outputFile = args[args.Length - 1];
             // Line numbers on the command line are 1-based; beginline is the 0-based count of
             // lines to skip, so a start of 5 skips 4 lines.
             int beginline = int.Parse(args[1]) - 1;
