@@ -14,7 +14,7 @@ namespace FindAndReplace
             {
                 string fichier = args[1];
 
-                if (System.IO.File.Exists(fichier) == true)
+                if (File.Exists(fichier))
                 {
                     try
                     {
@@ -48,7 +48,7 @@ namespace FindAndReplace
             {
                 string fichier = args[2];
 
-                if (System.IO.File.Exists(fichier) == true)
+                if (File.Exists(fichier))
                 {
                     try
                     {
