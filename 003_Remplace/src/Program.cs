@@ -7,7 +7,7 @@ namespace Remplace
 {
     internal class Program
     {
-        private static string _string;
+        private static string _text;
         private static readonly StringBuilder _builder = new StringBuilder();
         private static string _filename;
         private static Encoding _encoding;
@@ -86,18 +86,18 @@ namespace Remplace
         {
             using (var r = new StreamReader(_stream, _encoding))
             {
-                _string = r.ReadToEnd();
+                _text = r.ReadToEnd();
                 if (args[0].ToUpper() == "#RIEN#")
                 {
                     // args[1] is a regular expression, not literal text, so characters like "." or
                     // "(" need escaping.
                     var regex = new Regex(args[1], RegexOptions.IgnoreCase);
-                    _builder.Append(regex.Replace(_string, string.Empty));
+                    _builder.Append(regex.Replace(_text, string.Empty));
                 }
                 else
                 {
                     var regex = new Regex(args[0], RegexOptions.IgnoreCase);
-                    _builder.Append(regex.Replace(_string, args[1]));
+                    _builder.Append(regex.Replace(_text, args[1]));
                 }
             }
             // Runs only after the using block has disposed the reader and, with it, _stream, so
@@ -109,8 +109,8 @@ namespace Remplace
         {
             using (var r = new StreamReader(_stream, _encoding))
             {
-                while ((_string = r.ReadLine()) != null)
-                    _builder.AppendLine(string.Format("{0}{1}", _string, args[1]));
+                while ((_text = r.ReadLine()) != null)
+                    _builder.AppendLine(string.Format("{0}{1}", _text, args[1]));
             }
             write(_builder.ToString());
         }
@@ -119,8 +119,8 @@ namespace Remplace
         {
             using (var r = new StreamReader(_stream, _encoding))
             {
-                while ((_string = r.ReadLine()) != null)
-                    _builder.AppendLine(string.Format("{0}{1}", args[1], _string));
+                while ((_text = r.ReadLine()) != null)
+                    _builder.AppendLine(string.Format("{0}{1}", args[1], _text));
             }
             write(_builder.ToString());
         }
@@ -129,10 +129,10 @@ namespace Remplace
         {
             using (var r = new StreamReader(_stream, _encoding))
             {
-                while ((_string = r.ReadLine()) != null)
+                while ((_text = r.ReadLine()) != null)
                 {
                     // "abc" becomes "abc###abc".
-                    _builder.AppendLine(string.Format("{0}###{0}", _string));
+                    _builder.AppendLine(string.Format("{0}###{0}", _text));
                 }
             }
             write(_builder.ToString());
