@@ -23,7 +23,7 @@ namespace Remplace
                 _stream = new FileStream(_filename, FileMode.Open, FileAccess.Read, FileShare.Read);
 
                 var bom = new byte[4];
-                _stream.Read(bom, 0, 4);
+                _stream.Read(bom, 0, bom.Length);
 
                 if (
                     // EF BB BF UTF-8 
@@ -33,7 +33,7 @@ namespace Remplace
                     // 00 00 FE FF UTF-32, big endian 
                     || bom[0] == 0 && bom[1] == 0 && bom[2] == 254 && bom[3] == 255)
                 {
-                    // ... Started with BOM: the file is read and written back in that encoding;
+                    // Started with a BOM: the file is read and written back in that encoding;
                     // FF FE 00 00 is UTF-32, little endian.
                     _encoding = bom[0] == 239 ? Encoding.UTF8 : bom[0] == 0 ? new UTF32Encoding(true, true)
                         : bom[2] == 0 && bom[3] == 0 ? Encoding.UTF32 : Encoding.Unicode;
